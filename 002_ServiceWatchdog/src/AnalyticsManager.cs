@@ -513,7 +513,7 @@ namespace Peldelia
                         bool eventFound = false;
                         using (var db = new DatabaseContext(DBPath))
                         {
-                            eventFound = db.EventsSent.Any(record => (record.PokkiId == pokkiID)
+                            eventFound = db.EventsSent.Any(record => (record.PelralinId == pokkiID)
                                                         && (record.ClientId == AppExplorerClientId)
                                                         && (record.PartnerClientId == token.PartnerUserId)
                                                         )
@@ -564,7 +564,7 @@ namespace Peldelia
                                     {
                                         // add event to sent log
                                         Models.EventSent sent = new EventSent();
-                                        sent.PokkiId = analytic.PokkiId;
+                                        sent.PelralinId = analytic.PokkiId;
                                         sent.ClientId = analytic.ClientId;
                                         sent.PartnerClientId = token.PartnerUserId;
 

@@ -74,7 +74,7 @@ namespace Peldelia.Models
             this.IsOnline = false;
 
             this.ClientId = analytic.ClientId;
-            this.PelralinId = analytic.PelralinId;
+            this.PelralinId = analytic.PokkiId;
             this.PartnerClientId = analytic.PartnerId;
             this.EventJson = analytic.EventJson;
         }

@@ -14,8 +14,8 @@ namespace Peldelia.Services
 {
     public class EvritraService : IPartnerService
     {
-        private string EvritraRefreshTokenAPIUrl = "https://analytics-partner.example/lce/api/v1/login/oauth2/token";
-        private string EvritraAnalyticAPIUrl = "https://analytics-partner.example/lce/lae/applications";
+        private string EvritraRefreshTokenAPIUrl = (Environment.GetEnvironmentVariable("EVRITRA_SERVER_URL") ?? "https://analytics-partner.example") + "/lce/api/v1/login/oauth2/token";
+        private string EvritraAnalyticAPIUrl = (Environment.GetEnvironmentVariable("EVRITRA_SERVER_URL") ?? "https://analytics-partner.example") + "/lce/lae/applications";
 
         public Tuple<bool, string, Token> HandleUserLogin(string clientId, string json)
         {
@@ -261,7 +261,7 @@ namespace Peldelia.Services
                 // create the analytic
                 analytic = new Analytic();
                 analytic.UserId = user.Id;
-                analytic.PelralinId = pelralinId;
+                analytic.PokkiId = pelralinId;
                 analytic.ClientId = user.ClientId;
                 analytic.PartnerId = token.PartnerUserId;
                 analytic.EventJson = eventJson;
