@@ -1,4 +1,4 @@
-// The host example: it does a host app's part and no more. Each line on standard input is one call,
+// The host example: it does a host app's part and no more. Each line on standard input is one call of AnalyticsManager or SLTool,
 // by name, with its arguments (JSON arguments are the rest of the line); it prints what the call returns.
 using System;
 using System.Threading;
@@ -61,6 +61,12 @@ namespace Example
                 case "wait":
                     Thread.Sleep(int.Parse(arguments) * 1000);
                     return "waited " + arguments + "s";
+                case "toast":
+                    string[] toast = arguments.Split('|');
+                    SLTool.SLTool.Instance.ShowToasterMsg(toast[0], toast[1], toast[2], toast[3], toast[4], toast[5], toast[6]);
+                    return "toast done";
+                case "packages":
+                    return SLTool.SLTool.Instance.FindPackagesForUser();
                 default:
                     return "unknown command " + command;
             }

@@ -4,12 +4,9 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Collections.Generic;
 using Windows.Management.Deployment;
-using System.Runtime.InteropServices.WindowsRuntime;
 using Windows.Data.Xml.Dom;
 using Windows.UI.Notifications;
 using Windows.ApplicationModel;
-using Windows.Storage;
-using Windows.Storage.Streams;
 using System.IO;
 
 namespace SLTool
