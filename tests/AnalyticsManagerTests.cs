@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -53,6 +54,13 @@ namespace Backend.Tests
                 Assert.Equal("store-1", token.StoreTid);
                 Assert.True(db.Users.Any(record => record.PartnerClientId == user && record.ClientId == "host-app"));
             }
+        }
+
+        [Fact]
+        public void StoredRecords_HashWithTheirFieldsUnset()
+        {
+            HashSet<object> records = new HashSet<object> { new Token(), new User(), new Analytic(), new EventSent(), new SendEventResult() };
+            Assert.Equal(5, records.Count);
         }
 
         [Fact]

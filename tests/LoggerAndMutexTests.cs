@@ -68,6 +68,14 @@ namespace Backend.Tests
 
             first.Unlock();
             Assert.True(LockOnAnotherThread(name));
+
+            // an owner whose thread ends without unlocking leaves the mutex abandoned: the next Lock owns it
+            NamedMutex abandoned = new NamedMutex(name, true);
+            Thread owner = new Thread(() => abandoned.Lock());
+            owner.Start();
+            owner.Join();
+            Assert.True(LockOnAnotherThread(name));
+            GC.KeepAlive(abandoned);
         }
     }
 }

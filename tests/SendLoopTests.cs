@@ -61,6 +61,12 @@ namespace Backend.Tests
             Assert.Equal(Tuple.Create(true, "", true, true), AnalyticsManager.Instance.IsUserTokenValid().Result);
             Assert.NotEqual((string)login["access_token"], StoredAccessToken());
             Assert.Equal(Tuple.Create(true, "", true, true), AnalyticsManager.Instance.IsUserTokenValid().Result);
+
+            // a refresh token that the partner refuses: online, no longer logged in, and the stored token is left as it was
+            login["refresh_token"] = "revoked";
+            AnalyticsFixture.LogIn(login);
+            Assert.Equal(Tuple.Create(true, "", false, true), AnalyticsManager.Instance.IsUserTokenValid().Result);
+            Assert.Equal((string)login["access_token"], StoredAccessToken());
         }
 
         [Fact]

@@ -398,7 +398,7 @@ namespace Peldelia
                 if (string.IsNullOrEmpty(AppExplorerClientId) || string.IsNullOrEmpty(DBPath) )
                 {
                     error = "Error Init must be called before using this method";
-                    return new Tuple<bool, string, bool, bool>( bOK, error, isLoggedIn, isOnline );
+                    return new Tuple<bool, string, bool, bool>( false, error, isLoggedIn, isOnline );
                 }
 
                 Models.Token token = LoadTokenRecord();
@@ -410,7 +410,7 @@ namespace Peldelia
                     Models.Token refreshedToken = partnerResult.Item3;
                     isOnline = partnerResult.Item4;
 
-                    if ( (bOK) && (!refreshedToken.Equals(token)) )
+                    if ( (bOK) && (refreshedToken != null) && (!refreshedToken.Equals(token)) )
                     {
                         // update the token
                         using (var db = new DatabaseContext(DBPath))

@@ -74,7 +74,7 @@ namespace EvritraServer
                     if (string.IsNullOrEmpty(refreshToken) || !refreshTokens.TryGetValue(refreshToken, out grant)
                         || grant.ClientId != clientId || !refreshTokens.TryRemove(refreshToken, out grant))
                     {
-                        return Results.Text("invalid refresh_token", statusCode: 400);
+                        return Results.Json(new { error = "invalid_grant" }, statusCode: 400);
                     }
                     Tuple<string, string> refresh = Issue(grant.User, clientId);
                     return Results.Json(new { access_token = refresh.Item1, refresh_token = refresh.Item2 });

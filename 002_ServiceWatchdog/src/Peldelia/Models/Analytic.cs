@@ -85,7 +85,7 @@ namespace Peldelia.Models
 
         public override int GetHashCode()
         {
-            return Id.GetHashCode() + ClientId.GetHashCode() + PokkiId.GetHashCode() + PartnerId.GetHashCode() + UserId.GetHashCode()
+            return Id.GetHashCode() + (ClientId?.GetHashCode() ?? 0) + (PokkiId?.GetHashCode() ?? 0) + (PartnerId?.GetHashCode() ?? 0) + UserId.GetHashCode()
                 + CreatedDate.GetHashCode() + ModifiedDate.GetHashCode() + EventJson.GetHashCode() + RetryCount.GetHashCode();
         }
 

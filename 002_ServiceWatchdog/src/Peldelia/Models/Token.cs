@@ -166,9 +166,9 @@ namespace Peldelia.Models
 
         public override int GetHashCode()
         {
-            return PartnerUserId.GetHashCode() + ClientId.GetHashCode() + CreatedDate.GetHashCode()
-            + ModifiedDate.GetHashCode() + StoreTid.GetHashCode() + UserToken.GetHashCode() + RefreshToken.GetHashCode()
-            + DeviceId.GetHashCode() + OAuthClientId.GetHashCode() + OAuthClientSecret.GetHashCode();
+            return (PartnerUserId?.GetHashCode() ?? 0) + (ClientId?.GetHashCode() ?? 0) + CreatedDate.GetHashCode()
+            + ModifiedDate.GetHashCode() + (StoreTid?.GetHashCode() ?? 0) + UserToken.GetHashCode() + RefreshToken.GetHashCode()
+            + (DeviceId?.GetHashCode() ?? 0) + OAuthClientId.GetHashCode() + OAuthClientSecret.GetHashCode();
         }
 
 

@@ -44,7 +44,7 @@ namespace Peldelia.Models
 
         public override int GetHashCode()
         {
-            return Id.GetHashCode() + ClientId.GetHashCode() + PartnerClientId.GetHashCode() + PartnerName.GetHashCode()
+            return Id.GetHashCode() + (ClientId?.GetHashCode() ?? 0) + (PartnerClientId?.GetHashCode() ?? 0) + (PartnerName?.GetHashCode() ?? 0)
                 + CreatedDate.GetHashCode() + ModifiedDate.GetHashCode();
         }
 

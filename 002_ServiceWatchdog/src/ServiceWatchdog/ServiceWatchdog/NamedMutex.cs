@@ -19,12 +19,22 @@ namespace Peldelia
             try {
                 if (Mutex.TryOpenExisting(m_mutexName, out m_Mutex)) {
                     if (!m_Mutex.WaitOne(timeoutMs)) {
+                        m_Mutex.Dispose();
+                        m_Mutex = null;
                         return false;
                     }
                 }
                 else {
-                    m_Mutex = new Mutex(true, m_mutexName);
+                    // another process may create it after the open failed: then this one waits for it as well
+                    m_Mutex = new Mutex(true, m_mutexName, out bool createdNew);
+                    if (!createdNew && !m_Mutex.WaitOne(timeoutMs)) {
+                        m_Mutex.Dispose();
+                        m_Mutex = null;
+                        return false;
+                    }
                 }
+            } catch (AbandonedMutexException) {
+                // the previous owner ended without unlocking: this thread owns the mutex now
             } catch (Exception) {
                 return false;
             }
@@ -35,6 +45,7 @@ namespace Peldelia
             try {
                 if (m_Mutex != null) {
                     m_Mutex.ReleaseMutex();
+                    m_Mutex.Dispose();
                     m_Mutex = null;
                 }
             } catch (Exception) {

@@ -46,7 +46,7 @@ namespace Peldelia.Models
 
         public override int GetHashCode()
         {
-            return this.Id.GetHashCode() + this.ClientId.GetHashCode() + this.PelralinId.GetHashCode() + PartnerClientId.GetHashCode();
+            return this.Id.GetHashCode() + (this.ClientId?.GetHashCode() ?? 0) + (this.PelralinId?.GetHashCode() ?? 0) + (PartnerClientId?.GetHashCode() ?? 0);
         }
 
 

@@ -131,9 +131,9 @@ namespace Peldelia.Models
 
         public override int GetHashCode()
         {
-            return this.Id.GetHashCode() + this.ClientId.GetHashCode() + this.PelralinId.GetHashCode() + PartnerClientId.GetHashCode() 
-                + this.SentOK.GetHashCode() + this.ServerReplyCode.GetHashCode() + this.ErrorText.GetHashCode()
-                + this.EventJsonData.GetHashCode() + this.EventJson.GetHashCode();
+            return this.Id.GetHashCode() + (this.ClientId?.GetHashCode() ?? 0) + (this.PelralinId?.GetHashCode() ?? 0) + (PartnerClientId?.GetHashCode() ?? 0) 
+                + this.SentOK.GetHashCode() + this.ServerReplyCode.GetHashCode() + (this.ErrorText?.GetHashCode() ?? 0)
+                + this.EventJson.GetHashCode();
         }
 
         public bool VerifyFields(ref string errMsg)

@@ -90,10 +90,14 @@ namespace Peldelia.Services
 
                     Logger.Instance.DebugMessage("IsUserTokenValid");
                     Logger.Instance.DebugMessage(String.Format("Response length {0}", responseString == null ? 0 : responseString.Length));
-                    Tuple<bool, string, Token> refreshResult = RefreshTokenData(responseString, token);
-                    retVal = refreshResult.Item1;
-                    error = refreshResult.Item2;
-                    tokenResult = refreshResult.Item3;
+                    // an error status means the partner refused the refresh token: there is no refreshed token
+                    if (response.IsSuccessStatusCode)
+                    {
+                        Tuple<bool, string, Token> refreshResult = RefreshTokenData(responseString, token);
+                        retVal = refreshResult.Item1;
+                        error = refreshResult.Item2;
+                        tokenResult = refreshResult.Item3;
+                    }
                 }
             }
             catch (Exception ex)
