@@ -372,7 +372,7 @@ internal partial class Module1 {
                 return System.Reflection.Assembly.LoadFrom(path);
             }
         }
-        return System.Reflection.Assembly.GetExecutingAssembly();
+        return null;
     }
     private static unsafe int NativeLength(char* text) {
         if (text == null) {
@@ -392,6 +392,7 @@ internal partial class Module1 {
         System.IntPtr errorBuffer = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(result.Item2);
         char* errorText = (char*)errorBuffer.ToPointer();
         nk((ATL.u*)error, errorText, NativeLength(errorText));
+        System.Runtime.InteropServices.Marshal.FreeHGlobal(errorBuffer);
         return succeeded;
     }
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
@@ -404,6 +405,7 @@ internal partial class Module1 {
         System.IntPtr errorBuffer = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(error);
         char* errorText = (char*)errorBuffer.ToPointer();
         nk((ATL.u*)strError, errorText, NativeLength(errorText));
+        System.Runtime.InteropServices.Marshal.FreeHGlobal(errorBuffer);
         return succeeded;
     }
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
@@ -417,6 +419,7 @@ internal partial class Module1 {
         System.IntPtr errorBuffer = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(error);
         char* errorText = (char*)errorBuffer.ToPointer();
         nk((ATL.u*)strError, errorText, NativeLength(errorText));
+        System.Runtime.InteropServices.Marshal.FreeHGlobal(errorBuffer);
         return succeeded;
     }
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
@@ -429,9 +432,11 @@ internal partial class Module1 {
         System.IntPtr errorBuffer = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(error);
         char* errorText = (char*)errorBuffer.ToPointer();
         nk((ATL.u*)strError, errorText, NativeLength(errorText));
+        System.Runtime.InteropServices.Marshal.FreeHGlobal(errorBuffer);
         System.IntPtr jsonBuffer = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(json);
         char* jsonText = (char*)jsonBuffer.ToPointer();
         nk((ATL.u*)strJsonResult, jsonText, NativeLength(jsonText));
+        System.Runtime.InteropServices.Marshal.FreeHGlobal(jsonBuffer);
         return succeeded;
     }
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
@@ -444,9 +449,11 @@ internal partial class Module1 {
         System.IntPtr errorBuffer = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(error);
         char* errorText = (char*)errorBuffer.ToPointer();
         nk((ATL.u*)strError, errorText, NativeLength(errorText));
+        System.Runtime.InteropServices.Marshal.FreeHGlobal(errorBuffer);
         System.IntPtr jsonBuffer = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(json);
         char* jsonText = (char*)jsonBuffer.ToPointer();
         nk((ATL.u*)strJsonResult, jsonText, NativeLength(jsonText));
+        System.Runtime.InteropServices.Marshal.FreeHGlobal(jsonBuffer);
         return succeeded;
     }
     internal static unsafe void GetWrapperMessage(CAnalyticsWrapper* self, ATL.r* value) {
@@ -462,6 +469,7 @@ internal partial class Module1 {
         System.IntPtr errorBuffer = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(errorMessage);
         char* errorText = (char*)errorBuffer.ToPointer();
         nk((ATL.u*)error, errorText, NativeLength(errorText));
+        System.Runtime.InteropServices.Marshal.FreeHGlobal(errorBuffer);
         return succeeded;
     }
     internal static unsafe void DestroyString(ATL.r* self) {
