@@ -34,13 +34,13 @@ namespace SLTool
             String path = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
 
             string[] names = args.Name.Split(new char[] { ',' });
-            if (names.Count() > 0)
+            if ((names.Count() > 0) && File.Exists(Path.Combine(path, names[0] + ".dll")))
             {
                 // Load the missing assembly
                 return Assembly.LoadFrom(Path.Combine(path, names[0] + ".dll"));
             }
 
-            return Assembly.GetExecutingAssembly();
+            return null;
             
         }
 
