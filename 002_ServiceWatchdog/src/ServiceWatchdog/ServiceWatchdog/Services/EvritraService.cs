@@ -90,7 +90,7 @@ namespace Peldelia.Services
 
                     Logger.Instance.DebugMessage("IsUserTokenValid");
                     Logger.Instance.DebugMessage(String.Format("Response length {0}", responseString == null ? 0 : responseString.Length));
-                    // an error status means the partner refused the refresh token: there is no refreshed token
+                    // an error status from the partner gives no refreshed token
                     if (response.IsSuccessStatusCode)
                     {
                         Tuple<bool, string, Token> refreshResult = RefreshTokenData(responseString, token);
