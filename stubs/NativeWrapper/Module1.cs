@@ -18,23 +18,23 @@ internal partial class Module1
     [FixedAddressValueType]
     internal static __scrt_native_startup_state __scrt_current_native_startup_state;
     [FixedAddressValueType]
-    internal static bool eh;
+    internal static bool nilStringDataInitialized;
     [FixedAddressValueType]
-    internal static bool lg;
+    internal static bool initializationFlag;
     [FixedAddressValueType]
-    internal static bool li;
+    internal static bool defaultDomainInitializedPerProcess;
     [FixedAddressValueType]
-    internal static int lj;
+    internal static int domainCount;
     [FixedAddressValueType]
-    internal static bool lm;
+    internal static bool defaultDomainInitializedNativeFromCctor;
     [FixedAddressValueType]
-    internal static bool lq;
+    internal static bool defaultDomainInitializedNative;
     [FixedAddressValueType]
-    internal static unsafe delegate*<void>* ma;
+    internal static unsafe delegate*<void>* __onexitbegin_m;
     [FixedAddressValueType]
-    internal static uint mb;
+    internal static uint __exit_list_size;
     [FixedAddressValueType]
-    internal static unsafe delegate*<void>* me;
+    internal static unsafe delegate*<void>* __onexitend_m;
     [FixedAddressValueType]
     internal static ATL.CAtlComModule _AtlComModule;
     [FixedAddressValueType]
@@ -49,7 +49,7 @@ internal partial class Module1
     }
 
     // CStringT::SetString
-    internal static unsafe void nk(ATL.u* self, char* pszSrc, int nLength)
+    internal static unsafe void SetString(ATL.CSimpleStringT* self, char* pszSrc, int nLength)
     {
         char* buffer = PrepareWrite(self, nLength);
         CopyChars(buffer, nLength, pszSrc, nLength);
@@ -58,13 +58,13 @@ internal partial class Module1
     }
 
     // CStringT::operator=(const CStringT&)
-    internal static unsafe void ng(ATL.u* self, ATL.u* src)
+    internal static unsafe void AssignString(ATL.CSimpleStringT* self, ATL.CSimpleStringT* src)
     {
-        nk(self, (char*)(*(int*)src), *(int*)(*(int*)src - 12));
+        SetString(self, (char*)(*(int*)src), *(int*)(*(int*)src - 12));
     }
 
     // CStringData::Release: the string manager frees the data with the last reference
-    internal static unsafe void nh(ATL.u* self)
+    internal static unsafe void ReleaseStringData(ATL.CSimpleStringT* self)
     {
         ATL.CStringData* data = (ATL.CStringData*)(*(int*)self - 16);
         if (System.Threading.Interlocked.Decrement(ref *(int*)((nint)data + 12)) <= 0)
@@ -75,7 +75,7 @@ internal partial class Module1
     }
 
     // CSimpleStringT::Fork: a private copy of shared data, for nLength characters
-    internal static unsafe void nm(ATL.u* self, int nLength)
+    internal static unsafe void Fork(ATL.CSimpleStringT* self, int nLength)
     {
         ATL.CStringData* oldData = (ATL.CStringData*)(*(int*)self - 16);
         int oldLength = *(int*)((nint)oldData + 4);
@@ -89,12 +89,12 @@ internal partial class Module1
         int count = ((oldLength < nLength) ? oldLength : nLength) + 1;
         CopyChars((char*)((nint)newData + 16), count, (char*)((nint)oldData + 16), count);
         *(int*)((nint)newData + 4) = oldLength;
-        nh(self);
+        ReleaseStringData(self);
         *(int*)self = (int)newData + 16;
     }
 
     // CSimpleStringT::Reallocate: room for nLength characters
-    internal static unsafe void nn(ATL.u* self, int nLength)
+    internal static unsafe void Reallocate(ATL.CSimpleStringT* self, int nLength)
     {
         ATL.CStringData* oldData = (ATL.CStringData*)(*(int*)self - 16);
         if (*(int*)((nint)oldData + 8) >= nLength || nLength <= 0)
@@ -110,20 +110,19 @@ internal partial class Module1
         *(int*)self = (int)newData + 16;
     }
 
-    // AtlThrow
-    internal static void of(int hr)
+    internal static void AtlThrow(int hr)
     {
         throw new COMException(null, hr);
     }
 
     // the shared nil string data, built once
-    internal static unsafe void oa()
+    internal static unsafe void CreateNilStringData()
     {
         _NilStringData = InitNilStringData((ATL.CNilStringData*)Marshal.AllocHGlobal(20));
     }
 
     // the module's exit cleanup: its ATL COM module ends
-    internal static unsafe void qi()
+    internal static unsafe void DestroyAtlComModule()
     {
         fixed (ATL.CAtlComModule* module = &_AtlComModule)
         {
@@ -133,19 +132,19 @@ internal partial class Module1
 
     // CStringT::LoadString
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool qn(ATL.r* self, HINSTANCE__* hInstance, uint nID)
+    internal static unsafe bool LoadString(ATL.CStringT* self, HINSTANCE__* hInstance, uint nID)
     {
         ATL.ATLSTRINGRESOURCEIMAGE* image = GetStringResourceImage(hInstance, nID);
         if (image == null)
         {
             return false;
         }
-        nk((ATL.u*)self, (char*)((nint)image + 2), *(ushort*)image);
+        SetString((ATL.CSimpleStringT*)self, (char*)((nint)image + 2), *(ushort*)image);
         return true;
     }
 
     // AtlFindStringResourceInstance: the module's first resource instance that holds string nID
-    internal static unsafe HINSTANCE__* qo(uint nID, ushort wLanguage)
+    internal static unsafe HINSTANCE__* AtlFindStringResourceInstance(uint nID, ushort wLanguage)
     {
         fixed (ATL.CAtlBaseModule* module = &_AtlBaseModule)
         {
@@ -162,7 +161,7 @@ internal partial class Module1
     }
 
     // AtlGetStringResourceImage: a string table block holds 16 length-prefixed strings, nID's is at nID & 15
-    internal static unsafe ATL.ATLSTRINGRESOURCEIMAGE* qq(HINSTANCE__* hInstance, HRSRC__* hResource, uint nID)
+    internal static unsafe ATL.ATLSTRINGRESOURCEIMAGE* GetStringResourceImage(HINSTANCE__* hInstance, HRSRC__* hResource, uint nID)
     {
         void* resource = LoadResource(hInstance, hResource);
         byte* image = (resource == null) ? null : (byte*)LockResource(resource);
@@ -183,9 +182,9 @@ internal partial class Module1
     }
 
     // CExpansionVector::ClearReplacements: frees every key and value, then empties the map
-    internal static unsafe int rn(ATL.CExpansionVector* self)
+    internal static unsafe int ClearReplacements(ATL.CExpansionVector* self)
     {
-        ATL.bb* map = (ATL.bb*)self;
+        ATL.CSimpleMap* map = (ATL.CSimpleMap*)self;
         for (int i = 0; i < *(int*)((nint)map + 8); i++)
         {
             deleteArray((void*)(*(int*)(*(int*)map + i * 4)));
@@ -197,36 +196,36 @@ internal partial class Module1
 
     // DefaultDomain::HasPerProcess: the module's per-process start-up, the atexit table, is always there
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool tw()
+    internal static bool HasPerProcess()
     {
         return true;
     }
 
     // DefaultDomain::HasNative: native start-up is there when a native DllMain loaded the module
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool tx()
+    internal static bool HasNative()
     {
         return __scrt_native_dllmain_reason != uint.MaxValue;
     }
 
     // DefaultDomain::Initialize
-    internal static void ua()
+    internal static void InitializeDefaultDomain()
     {
-        if (tw() && !li)
+        if (HasPerProcess() && !defaultDomainInitializedPerProcess)
         {
             _initatexit_m();
-            li = true;
+            defaultDomainInitializedPerProcess = true;
         }
-        if (tx() && !lq && __scrt_current_native_startup_state == __scrt_native_startup_state.uninitialized)
+        if (HasNative() && !defaultDomainInitializedNative && __scrt_current_native_startup_state == __scrt_native_startup_state.uninitialized)
         {
             __scrt_current_native_startup_state = __scrt_native_startup_state.initialized;
-            lm = true;
-            lq = true;
+            defaultDomainInitializedNativeFromCctor = true;
+            defaultDomainInitializedNative = true;
         }
     }
 
     // LanguageSupport::_Initialize
-    internal static unsafe void uo(b.LanguageSupport* self)
+    internal static unsafe void _Initialize(CrtImplementationDetails.LanguageSupport* self)
     {
         isDefaultDomain = System.AppDomain.CurrentDomain.IsDefaultAppDomain();
         if (IsInitializationNeeded())
@@ -239,23 +238,23 @@ internal partial class Module1
     }
 
     // the default domain ends
-    internal static unsafe void ur()
+    internal static unsafe void UninitializeDefaultDomain()
     {
         UninitializeDefaultDomain(null);
     }
 
-    internal static unsafe void vd(object value)
+    internal static unsafe void AllocLockHandle(object value)
     {
         lockHandle = GCHandle.ToIntPtr(GCHandle.Alloc(value)).ToPointer();
     }
 
-    internal static object ve()
+    internal static object GetLockObject()
     {
         object handle = GetLockHandle();
         return (handle == null) ? null : ((GCHandle)handle).Target;
     }
 
-    internal static unsafe void vf()
+    internal static unsafe void FreeLockHandle()
     {
         object handle = GetLockHandle();
         if (handle != null)
@@ -267,9 +266,9 @@ internal partial class Module1
 
     internal static unsafe int _atexit_m(delegate*<void> func)
     {
-        fixed (uint* size = &mb)
-        fixed (delegate*<void>** end = &me)
-        fixed (delegate*<void>** begin = &ma)
+        fixed (uint* size = &__exit_list_size)
+        fixed (delegate*<void>** end = &__onexitend_m)
+        fixed (delegate*<void>** begin = &__onexitbegin_m)
         {
             return _atexit_helper(func, size, end, begin);
         }
@@ -294,8 +293,8 @@ internal partial class Module1
 
     internal static unsafe void _exit_callback()
     {
-        fixed (delegate*<void>** begin = &ma)
-        fixed (delegate*<void>** end = &me)
+        fixed (delegate*<void>** begin = &__onexitbegin_m)
+        fixed (delegate*<void>** end = &__onexitend_m)
         {
             RunExitList(begin, end);
         }

@@ -5,28 +5,28 @@ using System;
 
 namespace ATL
 {
-    public struct r { }
-    public struct u { }
+    public struct CStringT { }
+    public struct CSimpleStringT { }
     public struct CStringData { }
     public struct CNilStringData { }
     public struct CComCriticalSection { }
     public struct CAtlException { }
     public struct CComBSTR { }
     public struct ATLSTRINGRESOURCEIMAGE { }
-    public struct bd { }
+    public struct CComCritSecLock { }
     public struct CRegObject { }
     public struct CExpansionVector { }
-    public struct av { }
-    public struct aw { }
-    public struct ax { }
-    public struct ay { }
+    public struct CAutoVectorPtr { }
+    public struct CTempBufferChar1 { }
+    public struct CTempBufferChar2 { }
+    public struct CTempBufferByte { }
     public struct CRegKey { }
     public struct CAtlComModule { }
     public struct CAtlBaseModule { }
 
-    public struct bb
+    public struct CSimpleMap
     {
-        public struct bc { }
+        public struct Wrapper { }
     }
 
     public struct CRegParser
@@ -35,7 +35,7 @@ namespace ATL
     }
 }
 
-namespace b
+namespace CrtImplementationDetails
 {
     public enum Progress
     {
@@ -99,5 +99,5 @@ public struct ITypeLib { }
 
 public struct CAnalyticsWrapper { }
 public struct CSDKError { }
-public struct v { }
-public struct dd { }
+public struct ManagerHandle { }
+public struct MessageHandle { }

@@ -1,18 +1,18 @@
 internal partial class Module1 {
     [System.Runtime.CompilerServices.FixedAddressValueType]
-    internal static b.Progress initializedVtables;
+    internal static CrtImplementationDetails.Progress initializedVtables;
     [System.Runtime.CompilerServices.FixedAddressValueType]
     internal static int uninitialized;
     [System.Runtime.CompilerServices.FixedAddressValueType]
-    internal static b.Progress initializedNative;
+    internal static CrtImplementationDetails.Progress initializedNative;
     [System.Runtime.CompilerServices.FixedAddressValueType]
     internal static int initialized;
     [System.Runtime.CompilerServices.FixedAddressValueType]
-    internal static b.Progress initializedPerProcess;
+    internal static CrtImplementationDetails.Progress initializedPerProcess;
     [System.Runtime.CompilerServices.FixedAddressValueType]
     internal static bool isDefaultDomain;
     [System.Runtime.CompilerServices.FixedAddressValueType]
-    internal static b.Progress initializedPerAppDomain;
+    internal static CrtImplementationDetails.Progress initializedPerAppDomain;
     [System.Runtime.CompilerServices.FixedAddressValueType]
     internal static unsafe delegate*<void>* __onexitend_app_domain;
     [System.Runtime.CompilerServices.FixedAddressValueType]
@@ -385,32 +385,32 @@ internal partial class Module1 {
         return (int)(end - text);
     }
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-    internal static unsafe bool OnLogOut(CAnalyticsWrapper* self, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool deleteUserHistory, ATL.r* error) {
-        GetManager((v*)self);
+    internal static unsafe bool OnLogOut(CAnalyticsWrapper* self, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool deleteUserHistory, ATL.CStringT* error) {
+        GetManager((ManagerHandle*)self);
         System.Tuple<bool, string> result = Peldelia.AnalyticsManager.Instance.OnLogOut(deleteUserHistory, true).Result;
         bool succeeded = result.Item1;
         System.IntPtr errorBuffer = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(result.Item2);
         char* errorText = (char*)errorBuffer.ToPointer();
-        nk((ATL.u*)error, errorText, NativeLength(errorText));
+        SetString((ATL.CSimpleStringT*)error, errorText, NativeLength(errorText));
         System.Runtime.InteropServices.Marshal.FreeHGlobal(errorBuffer);
         return succeeded;
     }
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-    internal static unsafe bool IsUserLoggedIn(CAnalyticsWrapper* self, bool* IsLoggedIn, ATL.r* strError) {
-        GetManager((v*)self);
+    internal static unsafe bool IsUserLoggedIn(CAnalyticsWrapper* self, bool* IsLoggedIn, ATL.CStringT* strError) {
+        GetManager((ManagerHandle*)self);
         System.Tuple<bool, string, bool> result = Peldelia.AnalyticsManager.Instance.IsUserLoggedIn();
         bool succeeded = result.Item1;
         string error = result.Item2;
         *IsLoggedIn = result.Item3;
         System.IntPtr errorBuffer = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(error);
         char* errorText = (char*)errorBuffer.ToPointer();
-        nk((ATL.u*)strError, errorText, NativeLength(errorText));
+        SetString((ATL.CSimpleStringT*)strError, errorText, NativeLength(errorText));
         System.Runtime.InteropServices.Marshal.FreeHGlobal(errorBuffer);
         return succeeded;
     }
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-    internal static unsafe bool IsUserTokenValid(CAnalyticsWrapper* self, bool* isLoggedIn, bool* isOnline, ATL.r* strError) {
-        GetManager((v*)self);
+    internal static unsafe bool IsUserTokenValid(CAnalyticsWrapper* self, bool* isLoggedIn, bool* isOnline, ATL.CStringT* strError) {
+        GetManager((ManagerHandle*)self);
         System.Tuple<bool, string, bool, bool> result = Peldelia.AnalyticsManager.Instance.IsUserTokenValid().Result;
         bool succeeded = result.Item1;
         string error = result.Item2;
@@ -418,72 +418,72 @@ internal partial class Module1 {
         *isOnline = result.Item4;
         System.IntPtr errorBuffer = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(error);
         char* errorText = (char*)errorBuffer.ToPointer();
-        nk((ATL.u*)strError, errorText, NativeLength(errorText));
+        SetString((ATL.CSimpleStringT*)strError, errorText, NativeLength(errorText));
         System.Runtime.InteropServices.Marshal.FreeHGlobal(errorBuffer);
         return succeeded;
     }
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-    internal static unsafe bool GetHardwareInfo(CAnalyticsWrapper* self, ATL.r* strJsonResult, ATL.r* strError) {
-        GetManager((v*)self);
+    internal static unsafe bool GetHardwareInfo(CAnalyticsWrapper* self, ATL.CStringT* strJsonResult, ATL.CStringT* strError) {
+        GetManager((ManagerHandle*)self);
         System.Tuple<bool, string, string> result = Peldelia.AnalyticsManager.Instance.GetHardwareInfo();
         bool succeeded = result.Item1;
         string error = result.Item2;
         string json = result.Item3;
         System.IntPtr errorBuffer = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(error);
         char* errorText = (char*)errorBuffer.ToPointer();
-        nk((ATL.u*)strError, errorText, NativeLength(errorText));
+        SetString((ATL.CSimpleStringT*)strError, errorText, NativeLength(errorText));
         System.Runtime.InteropServices.Marshal.FreeHGlobal(errorBuffer);
         System.IntPtr jsonBuffer = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(json);
         char* jsonText = (char*)jsonBuffer.ToPointer();
-        nk((ATL.u*)strJsonResult, jsonText, NativeLength(jsonText));
+        SetString((ATL.CSimpleStringT*)strJsonResult, jsonText, NativeLength(jsonText));
         System.Runtime.InteropServices.Marshal.FreeHGlobal(jsonBuffer);
         return succeeded;
     }
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-    internal static unsafe bool GetSendEventResults(CAnalyticsWrapper* self, ATL.r* strJsonResult, ATL.r* strError) {
-        GetManager((v*)self);
+    internal static unsafe bool GetSendEventResults(CAnalyticsWrapper* self, ATL.CStringT* strJsonResult, ATL.CStringT* strError) {
+        GetManager((ManagerHandle*)self);
         System.Tuple<bool, string, string> result = Peldelia.AnalyticsManager.Instance.GetSendEventResultsAsync().Result;
         bool succeeded = result.Item1;
         string error = result.Item2;
         string json = result.Item3;
         System.IntPtr errorBuffer = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(error);
         char* errorText = (char*)errorBuffer.ToPointer();
-        nk((ATL.u*)strError, errorText, NativeLength(errorText));
+        SetString((ATL.CSimpleStringT*)strError, errorText, NativeLength(errorText));
         System.Runtime.InteropServices.Marshal.FreeHGlobal(errorBuffer);
         System.IntPtr jsonBuffer = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(json);
         char* jsonText = (char*)jsonBuffer.ToPointer();
-        nk((ATL.u*)strJsonResult, jsonText, NativeLength(jsonText));
+        SetString((ATL.CSimpleStringT*)strJsonResult, jsonText, NativeLength(jsonText));
         System.Runtime.InteropServices.Marshal.FreeHGlobal(jsonBuffer);
         return succeeded;
     }
-    internal static unsafe void GetWrapperMessage(CAnalyticsWrapper* self, ATL.r* value) {
-        ng((ATL.u*)value, (ATL.u*)((nint)self + 4));
+    internal static unsafe void GetWrapperMessage(CAnalyticsWrapper* self, ATL.CStringT* value) {
+        AssignString((ATL.CSimpleStringT*)value, (ATL.CSimpleStringT*)((nint)self + 4));
     }
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-    internal static unsafe bool IsAnalyticsQueueEmpty(CAnalyticsWrapper* self, bool* bResult, ATL.r* error) {
-        GetManager((v*)self);
+    internal static unsafe bool IsAnalyticsQueueEmpty(CAnalyticsWrapper* self, bool* bResult, ATL.CStringT* error) {
+        GetManager((ManagerHandle*)self);
         System.Tuple<bool, string, bool> result = Peldelia.AnalyticsManager.Instance.IsAnalyticsQueueEmpty();
         bool succeeded = result.Item1;
         string errorMessage = result.Item2;
         *bResult = result.Item3;
         System.IntPtr errorBuffer = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(errorMessage);
         char* errorText = (char*)errorBuffer.ToPointer();
-        nk((ATL.u*)error, errorText, NativeLength(errorText));
+        SetString((ATL.CSimpleStringT*)error, errorText, NativeLength(errorText));
         System.Runtime.InteropServices.Marshal.FreeHGlobal(errorBuffer);
         return succeeded;
     }
-    internal static unsafe void DestroyString(ATL.r* self) {
-        nh((ATL.u*)self);
+    internal static unsafe void DestroyString(ATL.CStringT* self) {
+        ReleaseStringData((ATL.CSimpleStringT*)self);
     }
     [System.Security.SecuritySafeCritical]
-    internal static unsafe Peldelia.AnalyticsManager GetManager(v* self) {
+    internal static unsafe Peldelia.AnalyticsManager GetManager(ManagerHandle* self) {
         nint handle = new System.IntPtr(*(int*)self);
         System.Runtime.InteropServices.GCHandle gcHandle = (System.Runtime.InteropServices.GCHandle)handle;
         return (Peldelia.AnalyticsManager)gcHandle.Target;
     }
     [System.Security.SecurityCritical]
     [System.Diagnostics.DebuggerStepThrough]
-    internal static unsafe void FreeManagerHandle(v* self) {
+    internal static unsafe void FreeManagerHandle(ManagerHandle* self) {
         nint handle = new System.IntPtr(*(int*)self);
         System.Runtime.InteropServices.GCHandle gcHandle = (System.Runtime.InteropServices.GCHandle)handle;
         gcHandle.Free();
@@ -511,14 +511,14 @@ internal partial class Module1 {
         memmove(_Destination, _Source, _SourceSize);
         return 0;
     }
-    internal static unsafe void PrepareWrite2(ATL.u* self, int nLength) {
+    internal static unsafe void PrepareWrite2(ATL.CSimpleStringT* self, int nLength) {
         ATL.CStringData* data = (ATL.CStringData*)(*(int*)self - 16);
         int currentLength = *(int*)((nint)data + 4);
         if (currentLength > nLength) {
             nLength = currentLength;
         }
         if (*(int*)((nint)data + 12) > 1) {
-            nm(self, nLength);
+            Fork(self, nLength);
         } else {
             int allocLength = *(int*)((nint)data + 8);
             if (allocLength < nLength) {
@@ -531,13 +531,13 @@ internal partial class Module1 {
                 if (newLength < nLength) {
                     newLength = nLength;
                 }
-                nn(self, newLength);
+                Reallocate(self, newLength);
             }
         }
     }
-    internal static unsafe char* PrepareWrite(ATL.u* self, int nLength) {
+    internal static unsafe char* PrepareWrite(ATL.CSimpleStringT* self, int nLength) {
         if (nLength < 0) {
-            of(-2147024809);
+            AtlThrow(-2147024809);
         }
         ATL.CStringData* data = (ATL.CStringData*)(*(int*)self - 16);
         if ((1 - *(int*)((nint)data + 12) | *(int*)((nint)data + 8) - nLength) < 0) {
@@ -546,7 +546,7 @@ internal partial class Module1 {
         return (char*)(*(int*)self);
     }
     internal static void ThrowOutOfMemory() {
-        of(-2147024882);
+        AtlThrow(-2147024882);
     }
     internal static unsafe ATL.CNilStringData* InitNilStringData(ATL.CNilStringData* self) {
         *(int*)self = 0;
@@ -558,8 +558,8 @@ internal partial class Module1 {
         return self;
     }
     internal static unsafe void InitializeOnce() {
-        oa();
-        eh = true;
+        CreateNilStringData();
+        nilStringDataInitialized = true;
     }
     internal static unsafe void ConstructCriticalSection(ATL.CComCriticalSection* self) {
     }
@@ -586,9 +586,9 @@ internal partial class Module1 {
         *(byte*)value = *(byte*)((nint)self + 24);
         LeaveCriticalSection((_RTL_CRITICAL_SECTION*)self);
     }
-    internal static unsafe void GetSdkErrorMessage(CSDKError* self, ATL.r* value) {
+    internal static unsafe void GetSdkErrorMessage(CSDKError* self, ATL.CStringT* value) {
         EnterCriticalSection((_RTL_CRITICAL_SECTION*)self);
-        ng((ATL.u*)value, (ATL.u*)((nint)self + 28));
+        AssignString((ATL.CSimpleStringT*)value, (ATL.CSimpleStringT*)((nint)self + 28));
         LeaveCriticalSection((_RTL_CRITICAL_SECTION*)self);
     }
     internal static unsafe void GetSdkFirstFlag(CSDKError* self, bool* value) {
@@ -613,16 +613,16 @@ internal partial class Module1 {
         SysFreeString((char*)(*(int*)self));
     }
     internal static unsafe void RegisterExitCleanup() {
-        _atexit_m(&qi);
+        _atexit_m(&DestroyAtlComModule);
     }
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-    internal static unsafe bool CheckImplicitLoad(ATL.r* self, void* pv) {
+    internal static unsafe bool CheckImplicitLoad(ATL.CStringT* self, void* pv) {
         bool isResourceId = false;
         if (pv != null && ((nint)pv & -65536) == 0) {
             uint id = (ushort)(nint)pv;
-            HINSTANCE__* instance = qo(id, 0);
+            HINSTANCE__* instance = AtlFindStringResourceInstance(id, 0);
             if (instance != null) {
-                qn(self, instance, id);
+                LoadString(self, instance, id);
             }
             isResourceId = true;
         }
@@ -637,21 +637,21 @@ internal partial class Module1 {
             return;
         }
         if (error == 12) {
-            of(-2147024882);
+            AtlThrow(-2147024882);
         }
         if (error == 12 || error == 22 || error == 34) {
-            of(-2147024809);
+            AtlThrow(-2147024809);
         }
-        of(-2147467259);
+        AtlThrow(-2147467259);
     }
     internal static unsafe ATL.ATLSTRINGRESOURCEIMAGE* GetStringResourceImage(HINSTANCE__* hInstance, uint id) {
         HRSRC__* resource = FindResourceW(hInstance, (char*)(ushort)((id >> 4) + 1u), (char*)6);
         if (resource == null) {
             return null;
         }
-        return qq(hInstance, resource, id);
+        return GetStringResourceImage(hInstance, resource, id);
     }
-    internal static unsafe ATL.bd* ConstructCritSecLock(ATL.bd* self, ATL.CComCriticalSection* cs, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool bInitialLock) {
+    internal static unsafe ATL.CComCritSecLock* ConstructCritSecLock(ATL.CComCritSecLock* self, ATL.CComCriticalSection* cs, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool bInitialLock) {
         *(int*)self = (int)cs;
         *(sbyte*)((nint)self + 4) = 0;
         if (bInitialLock) {
@@ -660,7 +660,7 @@ internal partial class Module1 {
         }
         return self;
     }
-    internal static unsafe void UnlockCritSecLock(ATL.bd* self) {
+    internal static unsafe void UnlockCritSecLock(ATL.CComCritSecLock* self) {
         if (*(byte*)((nint)self + 4) != 0) {
             LeaveCriticalSection((_RTL_CRITICAL_SECTION*)(*(int*)self));
             *(sbyte*)((nint)self + 4) = 0;
@@ -730,10 +730,10 @@ internal partial class Module1 {
     internal static unsafe uint Release(ATL.CRegObject* self) {
         return 0u;
     }
-    internal static unsafe void DestroyMap(ATL.bb* self) {
+    internal static unsafe void DestroyMap(ATL.CSimpleMap* self) {
         RemoveAll(self);
     }
-    internal static unsafe void RemoveAll(ATL.bb* self) {
+    internal static unsafe void RemoveAll(ATL.CSimpleMap* self) {
         uint keys = (uint)(*(int*)self);
         if (keys != 0u) {
             free((void*)keys);
@@ -747,7 +747,7 @@ internal partial class Module1 {
         *(int*)((nint)self + 8) = 0;
     }
     internal static unsafe int ClearReplacements(ATL.CRegObject* self) {
-        return rn((ATL.CExpansionVector*)((nint)self + 4));
+        return ClearReplacements((ATL.CExpansionVector*)((nint)self + 4));
     }
     internal static unsafe void EscapeSingleQuote(char* lpDest, uint destSizeInChars, char* lp) {
         if (destSizeInChars != 0u) {
@@ -777,20 +777,20 @@ internal partial class Module1 {
         int length = NativeLength(src);
         return 0 == memcpy_s((void*)dest, maxSize << 1, (void*)src, (uint)(length * 2 + 2));
     }
-    internal static unsafe void FreeVector(ATL.av* self) {
+    internal static unsafe void FreeVector(ATL.CAutoVectorPtr* self) {
         deleteArray((void*)(*(int*)self));
         *(int*)self = 0;
     }
     internal static unsafe void PlacementDelete(void* memory, char** place) {
     }
-    internal static unsafe int AddPair(ATL.bb* self, char** key, char** val) {
-        ATL.bb* sizeField = (ATL.bb*)((nint)self + 8);
+    internal static unsafe int AddPair(ATL.CSimpleMap* self, char** key, char** val) {
+        ATL.CSimpleMap* sizeField = (ATL.CSimpleMap*)((nint)self + 8);
         char** keys = (char**)_recalloc((void*)(*(int*)self), (uint)(*(int*)sizeField + 1), 4u);
         if (keys == null) {
             return 0;
         }
         *(int*)self = (int)keys;
-        ATL.bb* valuesField = (ATL.bb*)((nint)self + 4);
+        ATL.CSimpleMap* valuesField = (ATL.CSimpleMap*)((nint)self + 4);
         char** values = (char**)_recalloc((void*)(*(int*)valuesField), (uint)(*(int*)sizeField + 1), 4u);
         if (values == null) {
             return 0;
@@ -798,7 +798,7 @@ internal partial class Module1 {
         *(int*)valuesField = (int)values;
         int index = *(int*)sizeField;
         int offset = index * 4;
-        ATL.bb.bc* keySlot = (ATL.bb.bc*)(offset + *(int*)self);
+        ATL.CSimpleMap.Wrapper* keySlot = (ATL.CSimpleMap.Wrapper*)(offset + *(int*)self);
         bool keyStored = false;
         try {
             if (keySlot != null) {
@@ -810,7 +810,7 @@ internal partial class Module1 {
                 PlacementDelete((void*)keySlot, (char**)(*(int*)self + index * 4));
             }
         }
-        ATL.bb.bc* valueSlot = (ATL.bb.bc*)(*(int*)valuesField + offset);
+        ATL.CSimpleMap.Wrapper* valueSlot = (ATL.CSimpleMap.Wrapper*)(*(int*)valuesField + offset);
         bool valueStored = false;
         try {
             if (valueSlot != null) {
@@ -825,18 +825,18 @@ internal partial class Module1 {
         *(int*)sizeField = *(int*)sizeField + 1;
         return 1;
     }
-    internal static unsafe void FreeHeap(ATL.aw* self) {
+    internal static unsafe void FreeHeap(ATL.CTempBufferChar1* self) {
         free((void*)(*(int*)self));
     }
-    internal static unsafe void DestroyTempBuffer(ATL.aw* self) {
+    internal static unsafe void DestroyTempBuffer(ATL.CTempBufferChar1* self) {
         if (*(int*)self != (nint)self + 4) {
             FreeHeap(self);
         }
     }
-    internal static unsafe void AllocateHeap(ATL.aw* self, uint nBytes) {
+    internal static unsafe void AllocateHeap(ATL.CTempBufferChar1* self, uint nBytes) {
         char* buffer = (char*)malloc(nBytes);
         if (buffer == null) {
-            of(-2147024882);
+            AtlThrow(-2147024882);
         }
         *(int*)self = (int)buffer;
     }
@@ -887,18 +887,18 @@ internal partial class Module1 {
         int length = NativeLength(pszValue);
         return RegSetValueExW((HKEY__*)(*(int*)self), pszValueName, 0u, dwType, (byte*)pszValue, (uint)(length * 2 + 2));
     }
-    internal static unsafe void FreeHeap(ATL.ax* self) {
+    internal static unsafe void FreeHeap(ATL.CTempBufferChar2* self) {
         free((void*)(*(int*)self));
     }
-    internal static unsafe void DestroyTempBuffer(ATL.ax* self) {
+    internal static unsafe void DestroyTempBuffer(ATL.CTempBufferChar2* self) {
         if (*(int*)self != (nint)self + 4) {
             FreeHeap(self);
         }
     }
-    internal static unsafe void AllocateHeap(ATL.ax* self, uint nBytes) {
+    internal static unsafe void AllocateHeap(ATL.CTempBufferChar2* self, uint nBytes) {
         char* buffer = (char*)malloc(nBytes);
         if (buffer == null) {
-            of(-2147024882);
+            AtlThrow(-2147024882);
         }
         *(int*)self = (int)buffer;
     }
@@ -916,18 +916,18 @@ internal partial class Module1 {
         } while (length != 1u);
         return RegSetValueExW((HKEY__*)(*(int*)self), pszValueName, 0u, 7u, (byte*)pszValue, totalBytes);
     }
-    internal static unsafe void FreeHeap(ATL.ay* self) {
+    internal static unsafe void FreeHeap(ATL.CTempBufferByte* self) {
         free((void*)(*(int*)self));
     }
-    internal static unsafe void DestroyTempBuffer(ATL.ay* self) {
+    internal static unsafe void DestroyTempBuffer(ATL.CTempBufferByte* self) {
         if (*(int*)self != (nint)self + 4) {
             FreeHeap(self);
         }
     }
-    internal static unsafe void AllocateHeap(ATL.ay* self, uint nBytes) {
+    internal static unsafe void AllocateHeap(ATL.CTempBufferByte* self, uint nBytes) {
         byte* buffer = (byte*)malloc(nBytes);
         if (buffer == null) {
-            of(-2147024882);
+            AtlThrow(-2147024882);
         }
         *(int*)self = (int)buffer;
     }
@@ -937,7 +937,7 @@ internal partial class Module1 {
         if (product <= 4294967295ul) {
             result = (uint)product;
         } else {
-            of(-2147024362);
+            AtlThrow(-2147024362);
         }
         return result;
     }
@@ -971,16 +971,16 @@ internal partial class Module1 {
         return (int)result;
     }
     internal static void ThrowNestedModuleLoadException(System.Exception innerException, System.Exception nestedException) {
-        throw new b.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
+        throw new CrtImplementationDetails.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
     }
     internal static void ThrowModuleLoadException(string errorMessage) {
-        throw new b.ModuleLoadException(errorMessage);
+        throw new CrtImplementationDetails.ModuleLoadException(errorMessage);
     }
     internal static void ThrowModuleLoadException(string errorMessage, System.Exception innerException) {
-        throw new b.ModuleLoadException(errorMessage, innerException);
+        throw new CrtImplementationDetails.ModuleLoadException(errorMessage, innerException);
     }
     internal static void RegisterModuleUninitializer(System.EventHandler handler) {
-        b.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
+        CrtImplementationDetails.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
     }
     [System.Security.SecuritySafeCritical]
     internal static unsafe System.Guid FromGuid(_GUID* guid) {
@@ -999,11 +999,11 @@ internal partial class Module1 {
     [System.Security.SecuritySafeCritical]
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static bool IsInitializationNeeded() {
-        return tw() && !li || tx() && !lq && __scrt_current_native_startup_state == __scrt_native_startup_state.uninitialized;
+        return HasPerProcess() && !defaultDomainInitializedPerProcess || HasNative() && !defaultDomainInitializedNative && __scrt_current_native_startup_state == __scrt_native_startup_state.uninitialized;
     }
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static bool GetInitializationFlag() {
-        return lg;
+        return initializationFlag;
     }
     internal static void ResetInitialized() {
         initialized = 0;
@@ -1015,26 +1015,26 @@ internal partial class Module1 {
         isDefaultDomain = false;
     }
     internal static void ResetInitializedPerAppDomain() {
-        initializedPerAppDomain = b.Progress.NotStarted;
+        initializedPerAppDomain = CrtImplementationDetails.Progress.NotStarted;
     }
     internal static void ResetInitializedPerProcess() {
-        initializedPerProcess = b.Progress.NotStarted;
+        initializedPerProcess = CrtImplementationDetails.Progress.NotStarted;
     }
     internal static void ResetInitializedVtables() {
-        initializedVtables = b.Progress.NotStarted;
+        initializedVtables = CrtImplementationDetails.Progress.NotStarted;
     }
     internal static void ResetInitializedNative() {
-        initializedNative = b.Progress.NotStarted;
+        initializedNative = CrtImplementationDetails.Progress.NotStarted;
     }
     [System.Security.SecuritySafeCritical]
-    internal static unsafe void InitializeDefaultAppDomain(b.LanguageSupport* self) {
-        SetLoadErrorMessage((dd*)self, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-        ua();
+    internal static unsafe void InitializeDefaultAppDomain(CrtImplementationDetails.LanguageSupport* self) {
+        SetLoadErrorMessage((MessageHandle*)self, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+        InitializeDefaultDomain();
     }
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecurityCritical]
-    internal static unsafe void InitializeUninitializer(b.LanguageSupport* self) {
-        SetLoadErrorMessage((dd*)self, "The C++ module failed to load during registration for the unload events.\n");
+    internal static unsafe void InitializeUninitializer(CrtImplementationDetails.LanguageSupport* self) {
+        SetLoadErrorMessage((MessageHandle*)self, "The C++ module failed to load during registration for the unload events.\n");
         RegisterModuleUninitializer(new System.EventHandler(DomainUnload));
     }
     [System.Security.SecurityCritical]
@@ -1044,13 +1044,13 @@ internal partial class Module1 {
     [System.Security.SecurityCritical]
     internal static unsafe int UninitializeDefaultDomain(void* cookie) {
         _exit_callback();
-        li = false;
-        if (lm) {
+        defaultDomainInitializedPerProcess = false;
+        if (defaultDomainInitializedNativeFromCctor) {
             _cexit();
             __scrt_current_native_startup_state = __scrt_native_startup_state.uninitialized;
-            lm = false;
+            defaultDomainInitializedNativeFromCctor = false;
         }
-        lq = false;
+        defaultDomainInitializedNative = false;
         return 0;
     }
     [System.Runtime.ConstrainedExecution.PrePrepareMethod]
@@ -1058,22 +1058,22 @@ internal partial class Module1 {
     [System.Security.SecurityCritical]
     internal static void DomainUnload(object source, System.EventArgs arguments) {
         if (initialized != 0 && System.Threading.Interlocked.Exchange(ref uninitialized, 1) == 0) {
-            bool lastDomain = System.Threading.Interlocked.Decrement(ref lj) == 0;
+            bool lastDomain = System.Threading.Interlocked.Decrement(ref domainCount) == 0;
             UninitializeAppDomain();
             if (lastDomain) {
-                ur();
+                UninitializeDefaultDomain();
             }
         }
     }
     [System.Runtime.ConstrainedExecution.ReliabilityContract(System.Runtime.ConstrainedExecution.Consistency.WillNotCorruptState, System.Runtime.ConstrainedExecution.Cer.Success)]
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecurityCritical]
-    internal static unsafe void Cleanup(b.LanguageSupport* self, System.Exception innerException) {
+    internal static unsafe void Cleanup(CrtImplementationDetails.LanguageSupport* self, System.Exception innerException) {
         try {
-            bool lastDomain = System.Threading.Interlocked.Decrement(ref lj) == 0;
+            bool lastDomain = System.Threading.Interlocked.Decrement(ref domainCount) == 0;
             UninitializeAppDomain();
             if (lastDomain) {
-                ur();
+                UninitializeDefaultDomain();
             }
         } catch (System.Exception nestedException) {
             ThrowNestedModuleLoadException(innerException, nestedException);
@@ -1082,50 +1082,50 @@ internal partial class Module1 {
         }
     }
     [System.Security.SecurityCritical]
-    internal static unsafe b.LanguageSupport* ConstructLanguageSupport(b.LanguageSupport* self) {
-        AllocMessageHandle((dd*)self);
+    internal static unsafe CrtImplementationDetails.LanguageSupport* ConstructLanguageSupport(CrtImplementationDetails.LanguageSupport* self) {
+        AllocMessageHandle((MessageHandle*)self);
         return self;
     }
     [System.Security.SecurityCritical]
-    internal static unsafe void DestroyLanguageSupport(b.LanguageSupport* self) {
-        FreeMessageHandle((dd*)self);
+    internal static unsafe void DestroyLanguageSupport(CrtImplementationDetails.LanguageSupport* self) {
+        FreeMessageHandle((MessageHandle*)self);
     }
     [System.Security.SecurityCritical]
     [System.Diagnostics.DebuggerStepThrough]
     [System.Runtime.ConstrainedExecution.ReliabilityContract(System.Runtime.ConstrainedExecution.Consistency.WillNotCorruptState, System.Runtime.ConstrainedExecution.Cer.Success)]
-    internal static unsafe void Initialize(b.LanguageSupport* self) {
+    internal static unsafe void Initialize(CrtImplementationDetails.LanguageSupport* self) {
         bool countIncremented = false;
         System.Runtime.CompilerServices.RuntimeHelpers.PrepareConstrainedRegions();
         try {
-            SetLoadErrorMessage((dd*)self, "The C++ module failed to load.\n");
+            SetLoadErrorMessage((MessageHandle*)self, "The C++ module failed to load.\n");
             System.Runtime.CompilerServices.RuntimeHelpers.PrepareConstrainedRegions();
             try {
             } finally {
-                System.Threading.Interlocked.Increment(ref lj);
+                System.Threading.Interlocked.Increment(ref domainCount);
                 countIncremented = true;
             }
-            uo(self);
+            _Initialize(self);
         } catch (System.Exception exception) {
             if (countIncremented) {
                 Cleanup(self, exception);
             }
-            ThrowModuleLoadException(GetLoadErrorMessage((dd*)self), exception);
+            ThrowModuleLoadException(GetLoadErrorMessage((MessageHandle*)self), exception);
         } catch {
             if (countIncremented) {
                 Cleanup(self, null);
             }
-            ThrowModuleLoadException(GetLoadErrorMessage((dd*)self), null);
+            ThrowModuleLoadException(GetLoadErrorMessage((MessageHandle*)self), null);
         }
     }
     [System.Security.SecuritySafeCritical]
-    internal static unsafe string GetLoadErrorMessage(dd* self) {
+    internal static unsafe string GetLoadErrorMessage(MessageHandle* self) {
         nint handle = new System.IntPtr(*(int*)self);
         System.Runtime.InteropServices.GCHandle gcHandle = (System.Runtime.InteropServices.GCHandle)handle;
         return (string)gcHandle.Target;
     }
     [System.Security.SecurityCritical]
     [System.Diagnostics.DebuggerStepThrough]
-    internal static unsafe dd* SetLoadErrorMessage(dd* self, string message) {
+    internal static unsafe MessageHandle* SetLoadErrorMessage(MessageHandle* self, string message) {
         nint handle = new System.IntPtr(*(int*)self);
         System.Runtime.InteropServices.GCHandle gcHandle = (System.Runtime.InteropServices.GCHandle)handle;
         gcHandle.Target = message;
@@ -1133,7 +1133,7 @@ internal partial class Module1 {
     }
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecurityCritical]
-    internal static unsafe void FreeMessageHandle(dd* self) {
+    internal static unsafe void FreeMessageHandle(MessageHandle* self) {
         nint handle = new System.IntPtr(*(int*)self);
         System.Runtime.InteropServices.GCHandle gcHandle = (System.Runtime.InteropServices.GCHandle)handle;
         gcHandle.Free();
@@ -1141,7 +1141,7 @@ internal partial class Module1 {
     }
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecuritySafeCritical]
-    internal static unsafe dd* AllocMessageHandle(dd* self) {
+    internal static unsafe MessageHandle* AllocMessageHandle(MessageHandle* self) {
         System.IntPtr handle = (nint)System.Runtime.InteropServices.GCHandle.Alloc(null);
         *(int*)self = (int)handle.ToPointer();
         return self;
@@ -1159,13 +1159,13 @@ internal partial class Module1 {
     [System.Security.SecurityCritical]
     internal static unsafe void SetLockObject(object value) {
         lockHandle = null;
-        vd(value);
+        AllocLockHandle(value);
     }
     [System.Security.SecurityCritical]
     [System.Diagnostics.DebuggerStepThrough]
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static bool IsLockInitialized() {
-        return ve() != null;
+        return GetLockObject() != null;
     }
     [System.Security.SecurityCritical]
     [System.Diagnostics.DebuggerStepThrough]
@@ -1181,18 +1181,18 @@ internal partial class Module1 {
     internal static void RemoveLockReference() {
         lockRefCount = lockRefCount - 1;
         if (lockRefCount == 0) {
-            vf();
+            FreeLockHandle();
         }
     }
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecurityCritical]
     internal static void EnterLock() {
-        System.Threading.Monitor.Enter(ve());
+        System.Threading.Monitor.Enter(GetLockObject());
     }
     [System.Security.SecurityCritical]
     [System.Diagnostics.DebuggerStepThrough]
     internal static void ExitLock() {
-        System.Threading.Monitor.Exit(ve());
+        System.Threading.Monitor.Exit(GetLockObject());
     }
     [System.Security.SecurityCritical]
     [System.Diagnostics.DebuggerStepThrough]
@@ -1287,9 +1287,9 @@ internal partial class Module1 {
         int result = 0;
         if (InitializeLock()) {
             System.IntPtr table = System.Runtime.InteropServices.Marshal.AllocHGlobal(128);
-            ma = (delegate*<void>*)EncodePointer(table.ToPointer());
-            me = ma;
-            mb = 32u;
+            __onexitbegin_m = (delegate*<void>*)EncodePointer(table.ToPointer());
+            __onexitend_m = __onexitbegin_m;
+            __exit_list_size = 32u;
             result = 1;
         }
         return result;
@@ -1307,7 +1307,7 @@ internal partial class Module1 {
     }
     [System.Diagnostics.DebuggerStepThrough]
     internal static System.ModuleHandle GetThisModuleHandle() {
-        return typeof(b.ThisModule).Module.ModuleHandle;
+        return typeof(CrtImplementationDetails.ThisModule).Module.ModuleHandle;
     }
     [System.Security.SecurityCritical]
     [System.Diagnostics.DebuggerStepThrough]
