@@ -215,50 +215,50 @@ namespace Peldelia.Services
                 }
 
                 // Majority of the object parameters are strings
-                JObject j1 = new JObject();
-                j1["appNameSystem"] = Helpers.EscapeNonAscii(name);
-                j1["app_id"] = pelralinId;
-                j1["architecture"] = architecture;
+                JObject application = new JObject();
+                application["appNameSystem"] = Helpers.EscapeNonAscii(name);
+                application["app_id"] = pelralinId;
+                application["architecture"] = architecture;
                 if (!String.IsNullOrEmpty(category))
                 {
-                    j1["category"] = category;
+                    application["category"] = category;
                 }
                 if (!String.IsNullOrEmpty(packageId))
                 {
-                    j1["package_id"] = packageId;
+                    application["package_id"] = packageId;
                 }
 
-                JObject j2 = new JObject();
-                j2["clientid"] = token.PartnerUserId;
+                JObject appUpdate = new JObject();
+                appUpdate["clientid"] = token.PartnerUserId;
                 if (!String.IsNullOrEmpty(familyName) 
                     && familyName.Length >= 1 
                     && familyName.Length <= 40) // server enforces maxLength=40
                 {
-                    j2["familyName"] = familyName;
+                    appUpdate["familyName"] = familyName;
                 }
                 if (!String.IsNullOrEmpty(mtm) 
                     && mtm.Length >= 1 
                     && mtm.Length <= 10) // server enforces maxLength=10
                 {
-                    j2["MTM"] = mtm;
+                    appUpdate["MTM"] = mtm;
                 }
-                j2["OS"] = os;
-                j2["OSVersion"] = osVersion;
+                appUpdate["OS"] = os;
+                appUpdate["OSVersion"] = osVersion;
                 if (!String.IsNullOrEmpty(store))
                 {
-                    j2["store"] = store;
+                    appUpdate["store"] = store;
                 }
-                j2["engineVersion"] = engineVersion;
-                j2["locale"] = locale;
-                j2["country"] = country;
-                j2["installdate"] = installdate; 
-                j2["Applications"] = new JArray(j1);
+                appUpdate["engineVersion"] = engineVersion;
+                appUpdate["locale"] = locale;
+                appUpdate["country"] = country;
+                appUpdate["installdate"] = installdate; 
+                appUpdate["Applications"] = new JArray(application);
                 
-                JObject j3 = new JObject(
-                        new JProperty("AppUpdate", j2));
+                JObject appUpdateEvent = new JObject(
+                        new JProperty("AppUpdate", appUpdate));
 
                 // construct the escaped json event
-                string eventJson = j3.ToString();
+                string eventJson = appUpdateEvent.ToString();
                 Logger.Instance.DebugMessage("Escaped event json");
                 Logger.Instance.DebugMessage(eventJson.Replace("\r\n", " "));
 
