@@ -149,7 +149,7 @@ namespace Peldelia
                     db.Database.EnsureCreated();
                 }
 
-                var task = Task.Run(() => SendAnalyticsThread());
+                Task.Run(() => SendAnalyticsThread());
 
                 Logger.Instance.DebugMessage("NORVIVEX initialized successfully.");
             }
@@ -724,7 +724,7 @@ namespace Peldelia
                     using (var db = new DatabaseContext(DBPath))
                     {                        
                         db.SendEventResults.RemoveRange(results);
-                        int rows = await db.SaveChangesAsync();
+                        await db.SaveChangesAsync();
                     }
                 }                
             }

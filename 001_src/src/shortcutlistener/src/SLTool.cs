@@ -84,11 +84,9 @@ namespace SLTool
                 if (toastTextElements.Count > 1)
                     toastTextElements[1].AppendChild(toastXml.CreateTextNode(message));
 
-                string iconUrl = iconPath;
-
                 XmlNodeList toastImageElements = toastXml.GetElementsByTagName("image");
 
-                toastImageElements[0].Attributes.GetNamedItem("src").NodeValue = iconUrl;
+                toastImageElements[0].Attributes.GetNamedItem("src").NodeValue = iconPath;
 
                 ToastNotification notification = new ToastNotification(toastXml);
 

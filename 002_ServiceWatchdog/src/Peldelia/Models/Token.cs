@@ -205,7 +205,7 @@ namespace Peldelia.Models
 
         public static Token DeepClone(Token token)
         {
-            Token token1 = new Token()
+            return new Token()
             {
                 Id = token.Id,
                 ClientId = token.ClientId,
@@ -219,7 +219,6 @@ namespace Peldelia.Models
                 OAuthClientId = token.OAuthClientId,
                 OAuthClientSecret = token.OAuthClientSecret
             };
-            return token1;
         }
     }
 }
