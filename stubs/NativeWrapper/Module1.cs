@@ -48,7 +48,7 @@ internal partial class Module1
         return (void*)(*(int*)(*(int*)manager + slot * 4));
     }
 
-    // CStringT::SetString
+    // CSimpleStringT::SetString
     internal static unsafe void SetString(ATL.CSimpleStringT* self, char* pszSrc, int nLength)
     {
         char* buffer = PrepareWrite(self, nLength);
@@ -57,7 +57,7 @@ internal partial class Module1
         buffer[nLength] = '\0';
     }
 
-    // CStringT::operator=(const CStringT&)
+    // CSimpleStringT::operator=(const CSimpleStringT&)
     internal static unsafe void AssignString(ATL.CSimpleStringT* self, ATL.CSimpleStringT* src)
     {
         SetString(self, (char*)(*(int*)src), *(int*)(*(int*)src - 12));
